@@ -1,0 +1,4 @@
+// Stands in for Unity's Burst.
+namespace Unity.Burst;
+
+public class BurstCompileAttribute : Attribute;

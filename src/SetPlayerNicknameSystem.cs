@@ -4,6 +4,7 @@ using Unity.Entities;
 
 [BurstCompile]
 [WorldSystemFilter(WorldSystemFilterFlags.ClientSimulation)]
+[UpdateAfter(typeof(PresentationGameObjectSystem))]
 public partial class SetPlayerNicknameSystem : SystemBase
 {
   protected override void OnUpdate()

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SetText : MonoBehaviour
+{
+  public void Set(string text) => GetComponent<TextMesh>().text = text;
+}

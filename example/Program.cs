@@ -1,0 +1,1 @@
+Console.WriteLine(new Scene(args).Run(2));

@@ -48,7 +48,7 @@ internal partial struct PlayerAttackSystem : ISystem
 
         {
           // add knockback to caster, player that attacked
-          var knockbackRequestRPCEntity = attackVFXEntity;
+          var knockbackRequestRPCEntity = ecb.CreateEntity();
           ecb.AddComponent(knockbackRequestRPCEntity, new ApplyKnockbackToPlayerRequestRPC
           {
             PlayerGhostID = ghostInstance.ValueRO.ghostId,

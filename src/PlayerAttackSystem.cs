@@ -23,10 +23,10 @@ internal partial struct PlayerAttackSystem : ISystem
     {
       if (playerInput.ValueRO.IsAttacking)
       {
-        var cameraForward = playerTransform.ValueRO.Forward();
-        var attackStart = playerTransform.ValueRO.Position + cameraForward;
+        var playerForward = playerTransform.ValueRO.Forward();
+        var attackStart = playerTransform.ValueRO.Position + playerForward;
         attackStart += playerTransform.ValueRO.Right();
-        var attackEnd = playerTransform.ValueRO.Position + cameraForward;
+        var attackEnd = playerTransform.ValueRO.Position + playerForward;
         attackEnd -= playerTransform.ValueRO.Right();
 
         NativeList<DistanceHit> allHits = new NativeList<DistanceHit>(Allocator.Temp);

@@ -66,13 +66,13 @@ internal partial struct PlayerAttackSystem : ISystem
             // orphan souls
             {
 
-              var claimSoulsRequestRPCEntity = ecb.CreateEntity();
-              ecb.AddComponent(claimSoulsRequestRPCEntity, new OrphanSoulsRequestRPC
+              var orphanSoulsRequestRPCEntity = ecb.CreateEntity();
+              ecb.AddComponent(orphanSoulsRequestRPCEntity, new OrphanSoulsRequestRPC
               {
                 GroupID = state.EntityManager.GetComponentData<GhostInstance>(state.EntityManager.GetComponentData<PlayerSoulGroup>(hit.Entity).MySoulGroup).ghostId,
                 Amount = 3,
               });
-              ecb.AddComponent<SendRpcCommandRequest>(claimSoulsRequestRPCEntity);
+              ecb.AddComponent<SendRpcCommandRequest>(orphanSoulsRequestRPCEntity);
             }
 
             // add knockback
